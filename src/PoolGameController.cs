@@ -1099,6 +1099,9 @@ public class PoolGameController : MonoBehaviour
                     posto = "2";
                 OnlineGameInAttesa(posto, OnlineGame.GameInstance._tavoloScelto);
             } else { 
+                // Online, the other seat starts the next game too.
+                if (onlineGameStarted())
+                    OnlineGame.GameInstance.sendNuovaPartita();
                 PlayerBianco.Points = 0;
                 PlayerGiallo.Points = 0;
                 gameOver = false;

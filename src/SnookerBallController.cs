@@ -120,13 +120,13 @@ public class SnookerBallController : MonoBehaviour
     }
 
     /// <summary>
-    /// True when any pin is already down this shot. In Boccette mode only birilloBianco1–4 and the
-    /// red pin count; otherwise all eight white pins and the red one count.
+    /// True when any pin is already down this shot. In five-pin (cinque birilli) only
+    /// birilloBianco1–4 and the red pin count; otherwise all eight white pins and the red one count.
     /// </summary>
     bool birilliGiaAbbattuti()
     {
         bool giaAbbattuto = false;
-        if (PoolGameController.GameInstance._tipoDiGioco == TipoDiGioco.Boccette)
+        if (PoolGameController.GameInstance._tipoDiGioco == PoolGameController.TipoDiGioco.CINQUE_BIRILLI)
         {
             if (PoolGameController.GameInstance.birilloBianco1GiaAbbattuto || PoolGameController.GameInstance.birilloBianco2GiaAbbattuto || PoolGameController.GameInstance.birilloBianco3GiaAbbattuto || PoolGameController.GameInstance.birilloBianco4GiaAbbattuto || PoolGameController.GameInstance.birilloRossoGiaAbbattuto)
             {

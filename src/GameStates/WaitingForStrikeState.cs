@@ -1950,7 +1950,7 @@ namespace GameStates
                 // The message stays up across frames until a shot is committed.
                 PoolGameController.GameInstance.stoPensandoMessage.GetComponent<Canvas>().enabled = true;
 
-                if (PoolGameController.GameInstance._tipoDiGioco == PoolGameController.TipoDiGioco.ITALIANA)
+                if (PoolGameController.GameInstance._tipoDiGioco == PoolGameController.TipoDiGioco.CINQUE_BIRILLI)
                 {
                     // Resolution 2000 gives 2001 headings per edge, 8004 per sweep. Only one shot
                     // kind is tried per frame, so the full search is spread over several frames.
