@@ -189,7 +189,7 @@ public static class Scena
     {
         GameObject biglia = new GameObject(nome);
         biglia.AddComponent<SphereCollider>().radius = 0.25f;
-        biglia.AddComponent<Rigidbody>().drag = 0.5f;
+        biglia.AddComponent<Rigidbody>().drag = 0.3f;
         biglia.AddComponent<Renderer>();
         biglia.AddComponent<LineRenderer>();
         biglia.AddComponent<SnookerBallController>();

@@ -1,0 +1,123 @@
+using GameStates;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Offline play through the scene, as a user would.
+/// </summary>
+public class PartitaTests : ScenaTest
+{
+    [Fact]
+    public void DragMovesTheBallInHandWithCameraAndCueInsideTheCushions()
+    {
+        Vector3 camera = gc.mainCamera.transform.position;
+        Comando("drag 100 -50");
+        Assert.Equal(new Vector3(-1.5f, 0.25f, -3f), gc.PallaBianca.transform.position);
+        Assert.Equal(camera + new Vector3(1f, 0f, -0.5f), gc.mainCamera.transform.position);
+        Comando("drag 5000 0");
+        Assert.Equal(5.55f, gc.PallaBianca.transform.position.x, 3);
+        Assert.Equal("Posa", gc.strikeButton.GetComponentInChildren<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
+    public void StrikePlacesTheBallThenShootsWithTheSliderForceAndTheSpin()
+    {
+        Comando("click strikeButton");
+        Assert.IsType<WaitingForStrikeState>(gc.currentState);
+        Comando("slider forzaSlider 50");
+        Comando("click btnEffetto");
+        Comando("spin 700 960");
+        Comando("click btnChiudiEffetto");
+        gc.strikeButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+        Assert.IsType<StrikingState>(gc.currentState);
+        Assert.Equal(1f + (15f * 0.9f - 1f) * 0.5f, gc.PallaBianca.GetComponent<Rigidbody>().velocity.magnitude, 3);
+        Assert.Equal(-0.4f, gc.spinX, 3);
+        FinoAFineTiro();
+        Assert.Equal(0f, gc.spinX);
+        Assert.IsType<WaitingForStrikeState>(gc.currentState);
+    }
+
+    [Fact]
+    public void CpuThinksThenFindsItsShotAndPlays()
+    {
+        // A soft miss far from yellow, which takes the CPU more than one frame to answer.
+        Tira(-5f, -11f, 5f, 11f, 4f, -8f, 0f, 1f, 3f);
+        Comando("slider forzaSlider 85");
+        Vector3 bianca = gc.PallaBianca.transform.position;
+        Assert.Same(gc.PlayerGiallo, gc.CurrentPlayer);
+        Assert.True(Visibile(gc.stoPensandoMessage));
+        for (int i = 0; i < 50 && !gc.isStriking; i++)
+            PlayerLoop.Frame();
+        Assert.IsType<StrikingState>(gc.currentState);
+        Assert.False(Visibile(gc.stoPensandoMessage));
+        FinoAFineTiro();
+        Assert.NotEqual(bianca, gc.PallaBianca.transform.position);
+        Assert.Same(gc.PlayerBianco, gc.CurrentPlayer);
+    }
+
+    [Fact]
+    public void MatchEndsAtSixtyOneAndNewGameRestarts()
+    {
+        gc.PlayerBianco.Points = 59;
+        Tira(0.5f, -6f, 0.5f, -3f, -4f, 5f, 0f, 1f);
+        Assert.True(gc.gameOver);
+        Assert.Equal("Game Over\nIl vincitore e' Player 1", Testo(gc.winnerMessage));
+        Assert.True(Visibile(gc.winnerMessage));
+        Comando("frames 50");
+        Assert.False(gc.isStriking);
+        Assert.IsType<StrikingState>(gc.currentState);
+        Comando("click strikeButton");
+        Assert.Equal(0, gc.PlayerBianco.Points);
+        Assert.IsType<PallaInManoState>(gc.currentState);
+        Assert.False(Visibile(gc.winnerMessage));
+    }
+
+    [Fact]
+    public void PracticeModeLetsTheSecondPlayerShoot()
+    {
+        Comando("click btnMenu");
+        Comando("toggle modalitaPraticaToggle");
+        Comando("click btnChiudiMenu");
+        Tira(-3f, -6f, 3f, 6f, 4f, -8f, 0f, 1f);
+        Vector3 gialla = gc.PallaGialla.transform.position;
+        Comando("frames 20");
+        Assert.False(Visibile(gc.stoPensandoMessage));
+        Assert.Equal(gialla, gc.PallaGialla.transform.position);
+        Comando("click strikeButton");
+        Assert.IsType<StrikingState>(gc.currentState);
+        Assert.NotEqual(gialla, gc.PallaGialla.transform.position);
+    }
+
+    [Fact]
+    public void GorizianaPutsUpNinePins()
+    {
+        Comando("click btnMenu");
+        Comando("toggle gorizianaToggle");
+        Assert.All(new[] { gc.BirilloRosso, gc.BirilloBianco1, gc.BirilloBianco2, gc.BirilloBianco3, gc.BirilloBianco4,
+            gc.BirilloBianco5, gc.BirilloBianco6, gc.BirilloBianco7, gc.BirilloBianco8 }, b => Assert.True(b.activeInHierarchy));
+    }
+
+    [Fact]
+    public void StudyModePlacesTheBallsShootsAndPutsThemBack()
+    {
+        Comando("click btnMenu");
+        Comando("toggle modalitaStudioToggle");
+        Assert.IsType<ModalitaStudioState>(gc.currentState);
+        Assert.True(Visibile(gc.modStudioMessage));
+        Comando("tap PallaGialla");
+        Comando("drag 100 0");
+        Vector3 gialla = gc.PallaGialla.transform.position;
+        Assert.Equal(1f, gialla.x, 3);
+        Comando("click strikeButton");
+        Assert.IsType<WaitingForStrikeState>(gc.currentState);
+        Vector3 bianca = gc.PallaBianca.transform.position;
+        Comando("click strikeButton");
+        Assert.IsType<StrikingState>(gc.currentState);
+        FinoAFineTiro();
+        Assert.Equal(bianca, gc.PallaBianca.transform.position);
+        Assert.Equal(gialla, gc.PallaGialla.transform.position);
+        Assert.Equal(0, gc.PlayerBianco.Points + gc.PlayerGiallo.Points);
+        Assert.Same(gc.PlayerBianco, gc.CurrentPlayer);
+    }
+}
