@@ -207,16 +207,13 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
+        public const float Deg2Rad = (float)Math.PI / 180f;
+        public const float Rad2Deg = 180f / (float)Math.PI;
 
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
         public static float Abs(float f) { return Math.Abs(f); }
-        public static float Min(float a, float b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
 
         /// <summary>
         /// 1 for zero and positive values, -1 for negative ones, as in Unity.
@@ -228,7 +225,7 @@ namespace UnityEngine
             return value < min ? min : (value > max ? max : value);
         }
 
-        public static float Repeat(float t, float length)
+        static float Repeat(float t, float length)
         {
             return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
         }
@@ -285,8 +282,6 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public struct Resolution

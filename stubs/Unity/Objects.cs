@@ -13,11 +13,6 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
-
         /// <summary>
         /// Copies a game object with its components and children. References inside the copied
         /// hierarchy point at the copies, and listeners added at run time are not copied.
@@ -117,8 +112,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
-
-        public GameObject gameObject { get { return this; } }
 
         public void SetActive(bool value) { activeSelf = value; }
 

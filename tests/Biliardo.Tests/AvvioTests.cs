@@ -39,8 +39,11 @@ public class AvvioTests : ScenaTest
     }
 
     [Fact]
-    public void ExitDialogClosesOnNoAndQuitsOnSi()
+    public void EscapeQuitsAndTheExitDialogClosesOnNoAndQuitsOnSi()
     {
+        Comando("key escape");
+        Assert.True(Application.quitRequested);
+        Application.quitRequested = false;
         Comando("click exitButton");
         Assert.Contains("window: Chiudi il gioco", GUI.drawn);
         Comando("gui No");
