@@ -222,6 +222,23 @@ public class OnlineTests : ScenaTest
     }
 
     [Fact]
+    public void SubscriptionAnswersUnpaidAndOnceDoneAsksForTheTablesAgain()
+    {
+        Comando("click btnGiocaOnline");
+        Attendi(() => gc.scrollView.content.childCount == 4);
+        Comando("click btnBuy");
+        Assert.Equal("operazione fallita:PaymentDeclined", gc._contributo.text);
+        Assert.False(gc._isSubscribed);
+
+        Invia("HELLO", "Bruno", "1");
+        Invia("SIEDI", "2", "1");
+        Ricevi("SEDUTO");
+        gc.iapButton.onPurchaseComplete.Invoke(new UnityEngine.Purchasing.Product());
+        Attendi(() => gc.scrollView.content.childCount == 4 && GameObject.Find("siedi2_1") == null);
+        Assert.Equal("sei abbonato alla versione community!", gc._contributo.text);
+    }
+
+    [Fact]
     public void AClientOlderThanTheServerIsToldToUpdate()
     {
         ServerDiGioco nuovo = new ServerDiGioco(0, 2);
