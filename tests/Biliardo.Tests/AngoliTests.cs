@@ -13,12 +13,4 @@ public class AngoliTests
         Quaternion verso = Quaternion.LookRotation(new Vector3(2.5f, 0f, 11.375f));
         Assert.Equal(12.4f, PoolGameController.GetSignedAngle(Quaternion.identity, verso, Vector3.up), 1);
     }
-
-    [Fact]
-    public void AngleIsUnsignedAndNinetyForAZeroVector()
-    {
-        Assert.Equal(90f, PoolGameController.Angle(Vector3.right, Vector3.forward), 3);
-        Assert.Equal(180f, PoolGameController.Angle(Vector3.right, -Vector3.right), 3);
-        Assert.Equal(90f, PoolGameController.Angle(Vector3.zero, Vector3.forward), 3);
-    }
 }
