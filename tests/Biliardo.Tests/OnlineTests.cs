@@ -222,6 +222,23 @@ public class OnlineTests : ScenaTest
     }
 
     [Fact]
+    public void OnlyWhiteGetsNewGameAndStartingItTellsTheOtherSeat()
+    {
+        Partita("1");
+        gc.PlayerGiallo.Points = 60;
+        Comando("click strikeButton");
+        gc.PallaBianca.transform.position = new Vector3(-3f, 0.25f, -6f);
+        gc.strikeDirection = Vector3.forward;
+        Comando("click strikeButton");
+        Ricevi("TIRO");
+        Attendi(() => gc.gameOver);
+        Assert.True(gc.strikeButton.GetComponent<Button>().interactable);
+        Comando("click strikeButton");
+        Assert.Equal("NUOVA_PARTITA", Ricevi("NUOVA_PARTITA"));
+        Assert.IsType<PallaInManoState>(gc.currentState);
+    }
+
+    [Fact]
     public void SubscriptionAnswersUnpaidAndOnceDoneAsksForTheTablesAgain()
     {
         Comando("click btnGiocaOnline");
