@@ -291,7 +291,7 @@ namespace UnityEngine
             var sphere = a as SphereCollider;
             float nx, nz;
             float depth = sphere.radius - b.Distance(a.cx, a.cz, out nx, out nz);
-            var key = a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a);
+            var key = (a, b);
             if (depth < -1e-3f)
             {
                 if (contacts.Remove(key))
