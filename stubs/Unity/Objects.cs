@@ -186,7 +186,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 
-        internal virtual object Clone() { return MemberwiseClone(); }
+        internal object Clone() { return MemberwiseClone(); }
     }
 
     public class Behaviour : Component

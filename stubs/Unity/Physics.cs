@@ -20,13 +20,6 @@ namespace UnityEngine
 
         protected Collider() { all.Add(this); }
 
-        internal override object Clone()
-        {
-            var c = (Collider)base.Clone();
-            all.Add(c);
-            return c;
-        }
-
         internal bool Live
         {
             get { return enabled && !gameObject.destroyed && gameObject.activeInHierarchy; }

@@ -29,8 +29,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-
-        internal override object Clone() { return new LineRenderer { enabled = enabled, material = material }; }
     }
 
     public class Camera : Behaviour
