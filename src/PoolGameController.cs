@@ -618,6 +618,7 @@ public class PoolGameController : MonoBehaviour
                     currentState = new GameStates.WaitingForStrikeState(this);
             }
         } else {
+            partitaOnlineInCorso = false;
             if (modalitaStudioToggle.isOn) { 
                 currentState = new GameStates.ModalitaStudioState(this);
             } else { 
@@ -767,6 +768,7 @@ public class PoolGameController : MonoBehaviour
         }
         else { 
             pallaInManoMessage.GetComponent<Canvas>().enabled = false;
+            isPallaInMano = false;
 
             if (posto == "1")
                 _onlinePlayer_ME = PlayerBianco;
@@ -818,7 +820,9 @@ public class PoolGameController : MonoBehaviour
             EndMatch();
             return;
         }
-        // A new ball-in-hand state is created only when this client is the one to move.
+        // Both clients put the timed-out player's ball on its spot. A new ball-in-hand state is
+        // created only when this client is the one to move.
+        acchitoAvversaria();
         if (CurrentPlayer == _onlinePlayer_ME)
             currentState = new GameStates.PallaInManoState(this);
 
@@ -1392,6 +1396,17 @@ public class PoolGameController : MonoBehaviour
             winner = PlayerGiallo;
         }
 
+        string message = "Game Over\n";
+
+        if (winner != null)
+        {
+            message += String.Format("Il vincitore e' {0}", winner.Name);
+        }
+        else
+        {
+            message += "Pareggio!";
+        }
+
         if (partitaOnlineInCorso)
         {
             int parziale = 0;
@@ -1414,17 +1429,6 @@ public class PoolGameController : MonoBehaviour
                 OnlineGame.GameInstance.updateRanking(esito: 0, parziale: parziale);
         }
         partitaOnlineInCorso = false;
-
-        string message = "Game Over\n";
-
-        if (winner != null)
-        {
-            message += String.Format("Il vincitore e' {0}", winner.Name);
-        }
-        else
-        {
-            message += "Pareggio!";
-        }
 
         Text text = winnerMessage.GetComponentInChildren<Text>();
 

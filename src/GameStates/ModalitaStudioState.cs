@@ -16,6 +16,7 @@ namespace GameStates
             gameController = (PoolGameController)parent;
             gameController._modStudioBigliePosate = false;
             gameController.modStudioMessage.GetComponent<Canvas>().enabled = true;
+            gameController.pallaInManoMessage.GetComponent<Canvas>().enabled = false;
             gameController.strikeButton.GetComponentsInChildren<Text>()[0].text = "Posa";
         }
 

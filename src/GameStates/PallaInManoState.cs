@@ -17,6 +17,10 @@ namespace GameStates
             gameController.isPallaInMano = true;
             gameController.pallaInManoMessage.GetComponent<Canvas>().enabled = true;
             gameController.strikeButton.GetComponentsInChildren<Text>()[0].text = "Posa";
+            // Created only for the player who moves on this client, whose controls may still be
+            // disabled from the opponent's online turn.
+            gameController.strikeButton.GetComponent<Button>().interactable = true;
+            gameController.forzaSlider.interactable = true;
             // La palla avversaria torna sul suo acchito.
             gameController.acchitoAvversaria();
         }

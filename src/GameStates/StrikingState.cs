@@ -51,6 +51,7 @@ namespace GameStates
                 return;
             }
             _tiroConcluso = true;
+            gameController.riposizionaBirilli = true;
 
             if (gameController.modalitaStudioToggle.isOn)
             {
@@ -62,7 +63,6 @@ namespace GameStates
             else
             {
                 calcolaPunteggio();
-                gameController.riposizionaBirilli = true;
                 int puntiVittoria = gameController._tipoDiGioco == PoolGameController.TipoDiGioco.CINQUE_BIRILLI ?
                     gameController.punitVittoria5Birilli : gameController.punitVittoriaGoriziana;
                 if (gameController.PlayerBianco.Points >= puntiVittoria || gameController.PlayerGiallo.Points >= puntiVittoria)

@@ -141,18 +141,49 @@ public class OnlineTests : ScenaTest
     }
 
     [Fact]
-    public void TimeOutGivesTwoPointsAndBallInHandOnBothSides()
+    public void TimingOutGivesTheOpponentTwoPointsAndPutsTheBallOnItsSpot()
     {
         Partita("1");
         Comando("click strikeButton");
+        gc.PallaBianca.transform.position = new Vector3(4.99f, 0.25f, -4.74f);
         Comando("frames 3005");
         Assert.Equal("PALLA_IN_MANO", Ricevi("PALLA_IN_MANO"));
         Assert.Equal(2, gc.PlayerGiallo.Points);
         Assert.Same(gc.PlayerGiallo, gc.CurrentPlayer);
+        Assert.Equal(new Vector3(0f, 0.25f, -8.875f), gc.PallaBianca.transform.position);
+    }
 
+    [Fact]
+    public void TheOpponentsTimeOutGivesBallInHandThatIsPlacedAndStruck()
+    {
+        Partita("2");
+        gc.PallaBianca.transform.position = new Vector3(4.99f, 0.25f, -4.74f);
         Invia("PALLA_IN_MANO");
         Attendi(() => gc.currentState is PallaInManoState);
-        Assert.Equal(2, gc.PlayerBianco.Points);
+        Assert.Equal(2, gc.PlayerGiallo.Points);
+        Assert.Equal(new Vector3(0f, 0.25f, -8.875f), gc.PallaBianca.transform.position);
+        Comando("click strikeButton");
+        Comando("click strikeButton");
+        Assert.IsType<StrikingState>(gc.currentState);
+        Ricevi("TIRO");
+    }
+
+    [Fact]
+    public void YellowSittingSecondStrikesOnTheFirstPress()
+    {
+        Invia("HELLO", "Bruno", "1");
+        Invia("SIEDI", "1", "1");
+        Ricevi("SEDUTO");
+        Comando("click btnGiocaOnline");
+        Attendi(() => GameObject.Find("siedi1_2") != null);
+        Comando("click siedi1_2");
+        Attendi(() => gc.onlineGameStarted());
+        Invia("TIRO", "-3", "0.25", "-6", "0", "0", "1", "30", "0", "0");
+        Attendi(() => gc.currentState is StrikingState);
+        FinoAFineTiro();
+        Attendi(() => gc.strikeButton.GetComponent<Button>().interactable);
+        Comando("click strikeButton");
+        Assert.IsType<StrikingState>(gc.currentState);
     }
 
     [Fact]
@@ -179,6 +210,40 @@ public class OnlineTests : ScenaTest
         Assert.Equal("USCITO\t1", Ricevi("USCITO"));
         Assert.False(gc._isOnlineGame);
         Assert.False(Application.quitRequested);
+    }
+
+    [Fact]
+    public void AnOfflineMatchAfterLeavingATableIsNotRanked()
+    {
+        Partita("1");
+        Invia("RANKING", "1", "0");
+        Invia("CLASSIFICA");
+        Ricevi("CLASSIFICA");
+        Comando("click exitButton");
+        Comando("gui Si");
+        Comando("click strikeButton");
+        gc.PlayerBianco.Points = 59;
+        Tira(0.5f, -6f, 0.5f, -3f, -4f, 5f, 0f, 1f);
+        Assert.True(gc.gameOver);
+        Comando("click btnClassifica");
+        Attendi(() => gc.scrollViewTop10.content.childCount > 0);
+        Assert.Equal(1, gc.scrollViewTop10.content.childCount);
+    }
+
+    [Fact]
+    public void AMatchFinishedAgainstTheCpuNamesTheCpuAsTheWinner()
+    {
+        Partita("1");
+        gc.PlayerGiallo.Points = 60;
+        Invia("ESCI", "1");
+        Attendi(() => gc.PlayerGiallo.isCPU);
+        Comando("click strikeButton");
+        gc.PallaBianca.transform.position = new Vector3(-3f, 0.25f, -6f);
+        gc.strikeDirection = Vector3.forward;
+        Comando("click strikeButton");
+        Attendi(() => gc.gameOver);
+        Assert.Equal("Game Over\nIl vincitore e' CPU", Testo(gc.winnerMessage));
+        Assert.Equal("...in attesa...", gc.PlayerGiallo.Name);
     }
 
     [Fact]

@@ -103,8 +103,10 @@ public class PartitaTests : ScenaTest
     {
         Comando("click btnMenu");
         Comando("toggle modalitaStudioToggle");
+        Comando("click btnChiudiMenu");
         Assert.IsType<ModalitaStudioState>(gc.currentState);
         Assert.True(Visibile(gc.modStudioMessage));
+        Assert.False(Visibile(gc.pallaInManoMessage));
         Comando("tap PallaGialla");
         Comando("drag 100 0");
         Vector3 gialla = gc.PallaGialla.transform.position;
@@ -112,9 +114,14 @@ public class PartitaTests : ScenaTest
         Comando("click strikeButton");
         Assert.IsType<WaitingForStrikeState>(gc.currentState);
         Vector3 bianca = gc.PallaBianca.transform.position;
+        gc.strikeDirection = new Vector3(-bianca.x, 0f, -bianca.z);
         Comando("click strikeButton");
         Assert.IsType<StrikingState>(gc.currentState);
         FinoAFineTiro();
+        Assert.NotEqual(Vector3.zero, gc.BirilloRosso.transform.position);
+        Comando("frames 2");
+        Assert.Equal(Vector3.zero, gc.BirilloRosso.transform.position);
+        Assert.True(gc.BirilloRosso.activeInHierarchy);
         Assert.Equal(bianca, gc.PallaBianca.transform.position);
         Assert.Equal(gialla, gc.PallaGialla.transform.position);
         Assert.Equal(0, gc.PlayerBianco.Points + gc.PlayerGiallo.Points);
