@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,18 +26,37 @@ public static class Program
         if (host != null) OnlineGame.GameInstance.host = host;
         if (port != null) OnlineGame.GameInstance.port = int.Parse(port, CultureInfo.InvariantCulture);
         PlayerLoop.Frame();
-        Console.WriteLine("Biliardo: one command a line (click, toggle, slider, type, drag, scroll, key, spin, tap, gui, show, frames, wait, quit)");
+        Console.WriteLine("Biliardo: one command a line (click, toggle, slider, type, drag, scroll, pinch, key, spin, tap, gui, show, frames, wait, quit)");
         string riga;
         while (!Application.quitRequested && (riga = Console.ReadLine()) != null)
             Esegui(gc, riga.Trim());
         return 0;
     }
 
+    /// <summary>
+    /// The arguments each command needs: a name (s) or a number (n).
+    /// </summary>
+    static readonly Dictionary<string, string> argomenti = new Dictionary<string, string>
+    {
+        { "click", "s" }, { "toggle", "s" }, { "slider", "sn" }, { "type", "s" }, { "drag", "nn" }, { "scroll", "n" },
+        { "pinch", "n" }, { "key", "s" }, { "spin", "nn" }, { "tap", "s" }, { "gui", "s" }, { "frames", "n" },
+    };
+
     public static void Esegui(PoolGameController gc, string riga)
     {
         string[] p = riga.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
         if (p.Length == 0)
             return;
+        // Un argomento che manca o non e' un numero ha la risposta di un comando sconosciuto.
+        string forma;
+        float numero;
+        if (argomenti.TryGetValue(p[0], out forma))
+            for (int i = 0; i < forma.Length; i++)
+                if (p.Length <= i + 1 || forma[i] == 'n' && !float.TryParse(p[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out numero))
+                {
+                    Console.WriteLine("? " + riga);
+                    return;
+                }
         Vector3 centro = new Vector3(Screen.width / 2, Screen.height / 2, 0);
         switch (p[0])
         {
@@ -68,10 +88,19 @@ public static class Program
             case "scroll":
                 Input.axes["Mouse ScrollWheel"] = Numero(p[1]);
                 break;
+            case "pinch":
+                // Due dita a 200 pixel l'una dall'altra, che si allontanano di D pixel (D < 0: si avvicinano).
+                float meta = Numero(p[1]) / 2f;
+                Input.touches.Add(new Touch { position = new Vector2(centro.x - 100f - meta, centro.y), deltaPosition = new Vector2(-meta, 0f), phase = TouchPhase.Moved });
+                Input.touches.Add(new Touch { position = new Vector2(centro.x + 100f + meta, centro.y), deltaPosition = new Vector2(meta, 0f), phase = TouchPhase.Moved });
+                break;
             case "key":
                 Input.keys.Add(p[1]);
                 break;
             case "spin":
+                // Come in Unity, un tocco sul pannello chiuso non raggiunge la biglia.
+                if (!gc.aimingBall.activeInHierarchy)
+                    break;
                 Input.mousePosition = new Vector3(Numero(p[1]), Numero(p[2]), 0);
                 Input.touches.Add(new Touch { position = Input.mousePosition, phase = TouchPhase.Began });
                 gc.aimingBall.GetComponent<Button>().onClick.Invoke();
@@ -87,7 +116,7 @@ public static class Program
                 Mostra(gc);
                 break;
             case "frames":
-                for (int i = 1; i < int.Parse(p[1], CultureInfo.InvariantCulture); i++)
+                for (int i = 1; i < Numero(p[1]); i++)
                     PlayerLoop.Frame();
                 break;
             case "wait":
@@ -133,19 +162,35 @@ public static class Program
     }
 
     /// <summary>
-    /// The screen as text: the Texts under an enabled Canvas, the GUI window, the state and the
-    /// player, the balls, the pins still standing and the aim line.
+    /// Whether the nearest Canvas above the component is enabled.
+    /// </summary>
+    static bool Visibile(Component x)
+    {
+        Transform c = x.transform;
+        while (c != null && c.GetComponent<Canvas>() == null)
+            c = c.parent;
+        return c != null && c.GetComponent<Canvas>().enabled;
+    }
+
+    /// <summary>
+    /// The screen as text: the Texts, Toggles, Sliders and InputFields under an enabled Canvas, the
+    /// large view's camera, the GUI window, the state and the player, the balls, the pins still
+    /// standing and the aim line.
     /// </summary>
     static void Mostra(PoolGameController gc)
     {
         foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
-        {
-            Transform c = t.transform;
-            while (c != null && c.GetComponent<Canvas>() == null)
-                c = c.parent;
-            if (c != null && c.GetComponent<Canvas>().enabled && t.text.Length > 0)
+            if (Visibile(t) && t.text.Length > 0)
                 Console.WriteLine(t.name + ": " + t.text.Replace("\n", " | "));
-        }
+        foreach (Toggle t in UnityEngine.Object.FindObjectsOfType<Toggle>())
+            if (Visibile(t)) Console.WriteLine(t.name + ": " + (t.isOn ? "on" : "off"));
+        foreach (Slider s in UnityEngine.Object.FindObjectsOfType<Slider>())
+            if (Visibile(s)) Console.WriteLine(s.name + ": " + s.value.ToString(CultureInfo.InvariantCulture));
+        foreach (InputField f in UnityEngine.Object.FindObjectsOfType<InputField>())
+            if (Visibile(f)) Console.WriteLine(f.name + ": " + f.text);
+        Camera camera = gc.nonIconizedCamera.GetComponent<Camera>();
+        Console.WriteLine("camera " + camera.name + (camera.orthographic ? ": orthographic size " + camera.orthographicSize.ToString(CultureInfo.InvariantCulture)
+            : ": field of view " + camera.fieldOfView.ToString(CultureInfo.InvariantCulture)));
         foreach (string g in GUI.drawn)
             Console.WriteLine(g);
         Console.WriteLine("state: " + gc.currentState.GetType().Name + ", to play: " + gc.CurrentPlayer.Name);

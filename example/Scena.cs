@@ -85,7 +85,7 @@ public static class Scena
         bottone("btnEffetto", "Effetto", barra).onClick.AddListener(gc.apriPannelloEffetto);
         bottone("btnLogin", "Login", barra).onClick.AddListener(gc.apriPannelloLogin);
         bottone("btnClassifica", "Classifica", barra).onClick.AddListener(gc.apriClassifica);
-        gc.forzaSlider = cursore("forzaSlider", 85f, barra);
+        gc.forzaSlider = cursore("forzaSlider", 85f, 100f, barra);
         gc.forzaSlider.onValueChanged.AddListener(v => gc.impostaForza());
         gc.aimingCursor = new GameObject("aimingCursor");
         gc.aimingCursor.transform.SetParent(barra);
@@ -120,8 +120,8 @@ public static class Scena
         gc.usa2DToggle = interruttore("usa2DToggle", true, visuale, menu);
         gc.usa3DToggle = interruttore("usa3DToggle", false, visuale, menu);
         gc.usaEntrambeToggle = interruttore("usaEntrambeToggle", false, visuale, menu);
-        gc.forzaMassimaSlider = cursore("forzaMassimaSlider", 0.9f, menu);
-        gc.sliderPrecisioneMira = cursore("sliderPrecisioneMira", 0.5f, menu);
+        gc.forzaMassimaSlider = cursore("forzaMassimaSlider", 0.9f, 1f, menu);
+        gc.sliderPrecisioneMira = cursore("sliderPrecisioneMira", 0.5f, 1f, menu);
         gc.lineaDiMiraToggle.onValueChanged.AddListener(v => gc.AbilitaLineaDiMira());
         gc.modalitaPraticaToggle.onValueChanged.AddListener(v => gc.AbilitaModalitaPratica());
         gc.modalitaStudioToggle.onValueChanged.AddListener(v => gc.modStudioClick());
@@ -257,10 +257,11 @@ public static class Scena
         return interruttore;
     }
 
-    private static Slider cursore(string nome, float valore, Transform padre)
+    private static Slider cursore(string nome, float valore, float massimo, Transform padre)
     {
         Slider cursore = new GameObject(nome).AddComponent<Slider>();
         cursore.transform.SetParent(padre);
+        cursore.maxValue = massimo;
         cursore.value = valore;
         return cursore;
     }

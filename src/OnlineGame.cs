@@ -136,7 +136,7 @@ public class OnlineGame : MonoBehaviour
                 mostraTavoli(campi);
                 break;
             case "SEDUTO":
-                _tavoloScelto = new Tavolo { numero = campi[1], tipoGioco = int.Parse(campi[3]), player1Name = campi[4], player2Name = campi[5] };
+                _tavoloScelto = new Tavolo { tipoGioco = int.Parse(campi[3]), player1Name = campi[4], player2Name = campi[5] };
                 _righeChat.Clear();
                 gc.OnlineGameInAttesa(campi[2], _tavoloScelto);
                 break;

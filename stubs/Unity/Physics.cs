@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Impulse }
 
     public class Collision
     {
@@ -147,7 +147,6 @@ namespace UnityEngine
         public Vector3 angularVelocity;
         public float mass = 1f;
         public float drag;
-        public bool isKinematic;
         public float maxAngularVelocity = 7f;
         public float sleepThreshold = 0.005f;
         internal int slowSteps;
@@ -166,13 +165,7 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force * Time.fixedDeltaTime / mass; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
+            velocity += force / mass;
         }
     }
 
@@ -243,7 +236,7 @@ namespace UnityEngine
             Collider.all.RemoveAll(c => c.gameObject.destroyed);
             List<Collider> live = Collider.all.Where(c => c.Live).ToList();
             List<Rigidbody> bodies = live.Select(c => c.GetComponent<Rigidbody>())
-                .Where(b => b != null && !b.isKinematic).Distinct().ToList();
+                .Where(b => b != null).Distinct().ToList();
             float fastest = bodies.Count == 0 ? 0f : bodies.Max(b => b.velocity.magnitude);
             int steps = Math.Max(1, (int)Math.Ceiling(fastest * dt / 0.04f));
             float h = dt / steps;
@@ -272,7 +265,7 @@ namespace UnityEngine
         static void Contact(Collider a, Collider b)
         {
             Rigidbody ra = a.GetComponent<Rigidbody>(), rb = b.GetComponent<Rigidbody>();
-            bool movesA = ra != null && !ra.isKinematic, movesB = rb != null && !rb.isKinematic;
+            bool movesA = ra != null, movesB = rb != null;
             if (!movesA && !movesB)
                 return;
             if (!movesA)

@@ -46,22 +46,15 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        Color[] pixels;
+        public Texture2D(int width, int height) { }
 
-        public Texture2D(int width, int height) { pixels = new Color[width * height]; }
-
-        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
+        public void SetPixels(Color[] colors) { }
 
         public void Apply() { }
     }
 
-    /// <summary>
-    /// Counts its plays.
-    /// </summary>
     public class AudioSource : Behaviour
     {
-        public int plays;
-
-        public void Play() { plays++; }
+        public void Play() { }
     }
 }

@@ -113,11 +113,13 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// Setting value fires onValueChanged when the value changes.
+    /// A value set is kept within minValue..maxValue; onValueChanged fires when the value changes.
     /// </summary>
     public class Slider : Selectable
     {
         float _value;
+        public float minValue;
+        public float maxValue = 1f;
         public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 
         public float value
@@ -125,6 +127,7 @@ namespace UnityEngine.UI
             get { return _value; }
             set
             {
+                value = Mathf.Clamp(value, minValue, maxValue);
                 if (_value == value)
                     return;
                 _value = value;

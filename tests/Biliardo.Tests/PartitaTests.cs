@@ -20,6 +20,51 @@ public class PartitaTests : ScenaTest
     }
 
     [Fact]
+    public void DragTurnsTheAimTheCameraAndTheCueTogether()
+    {
+        Comando("click strikeButton");
+        Vector3 palla = gc.PallaBianca.transform.position;
+        Vector3 camera = gc.mainCamera.transform.position - palla, stecca = gc.cue.transform.position - palla, mira = gc.strikeDirection;
+        Comando("drag 100 0");
+        double angolo = Giro(mira, gc.strikeDirection);
+        Assert.NotEqual(0d, angolo, 3);
+        Assert.Equal(angolo, Giro(camera, gc.mainCamera.transform.position - palla), 3);
+        Assert.Equal(angolo, Giro(stecca, gc.cue.transform.position - palla), 3);
+    }
+
+    private static double Giro(Vector3 da, Vector3 a)
+    {
+        return System.Math.Atan2(a.x, a.z) - System.Math.Atan2(da.x, da.z);
+    }
+
+    [Fact]
+    public void PinchZoomsTheTopViewAndTheScrollWheelTheThreeDView()
+    {
+        Comando("click strikeButton");
+        Comando("pinch -40");
+        Assert.Equal(16f, gc.topCamera.GetComponent<Camera>().orthographicSize, 3);
+        Comando("click btnMenu");
+        Comando("toggle usa3DToggle");
+        Comando("click btnChiudiMenu");
+        Comando("scroll 0.5");
+        Assert.Equal(65f, gc.mainCamera.GetComponent<Camera>().fieldOfView, 3);
+    }
+
+    [Fact]
+    public void SpinResetPutsTheSpinAndItsCursorsBack()
+    {
+        Comando("click strikeButton");
+        Comando("click btnEffetto");
+        Comando("spin 700 960");
+        Assert.NotEqual(0f, gc.spinX);
+        Comando("click btnResettaEffetto");
+        Assert.Equal(0f, gc.spinX);
+        Assert.Equal(0f, gc.spinY);
+        Assert.Equal(Vector3.zero, gc.aimingCursorBig.transform.localPosition);
+        Assert.Equal(new Vector3(75f, Screen.height - 75f, 0f), gc.aimingCursor.transform.position);
+    }
+
+    [Fact]
     public void StrikePlacesTheBallThenShootsWithTheSliderForceAndTheSpin()
     {
         Comando("click strikeButton");
@@ -96,6 +141,20 @@ public class PartitaTests : ScenaTest
         Comando("toggle gorizianaToggle");
         Assert.All(new[] { gc.BirilloRosso, gc.BirilloBianco1, gc.BirilloBianco2, gc.BirilloBianco3, gc.BirilloBianco4,
             gc.BirilloBianco5, gc.BirilloBianco6, gc.BirilloBianco7, gc.BirilloBianco8 }, b => Assert.True(b.activeInHierarchy));
+    }
+
+    [Fact]
+    public void LoginPanelHidesTheStudyMessageUntilItIsClosed()
+    {
+        Comando("click btnMenu");
+        Comando("toggle modalitaStudioToggle");
+        Comando("click btnChiudiMenu");
+        Comando("click btnLogin");
+        Assert.True(gc.pannelloLogin.activeSelf);
+        Assert.False(Visibile(gc.modStudioMessage));
+        Comando("click btnChiudiLogin");
+        Assert.False(gc.pannelloLogin.activeSelf);
+        Assert.True(Visibile(gc.modStudioMessage));
     }
 
     [Fact]

@@ -18,6 +18,12 @@ public class PunteggioTests : ScenaTest
     [InlineData(-3f, -6f, -3f, -3f, -3f, 0f, 0f, 1f, false, 3, 0)]
     // Foul: white touches Pallino first (4), so the 4 go to the opponent.
     [InlineData(-3f, -6f, -3f, 0f, -3f, -3f, 0f, 1f, false, 0, 4)]
+    // Goriziana: yellow knocks inner white pin 3 alone: 8.
+    [InlineData(0.5f, -6f, 0.5f, -3f, -4f, 5f, 0f, 1f, true, 8, 0)]
+    // Goriziana: yellow knocks outer white pin 7 alone: 2.
+    [InlineData(1.1f, -6f, 1.1f, -3f, -4f, 5f, 0f, 1f, true, 2, 0)]
+    // Goriziana: yellow knocks the red pin alone: 30.
+    [InlineData(-3f, -3f, -1.5f, -1.5f, 4f, -8f, 1f, 1f, true, 30, 0)]
     // Goriziana: white meets a cushion before yellow, which touches Pallino: 3 doubled.
     [InlineData(-3f, -10f, -3f, -6f, -3f, -2f, 0f, -1f, true, 6, 0)]
     public void ShotIsScoredByTheRules(float bx, float bz, float gx, float gz, float px, float pz, float dx, float dz,
