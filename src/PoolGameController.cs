@@ -612,6 +612,8 @@ public class PoolGameController : MonoBehaviour
                 }
             } else {
                 partitaOnlineInCorso = true;
+                // Study mode is off for the match, as apriMenu shows it: a study shot would not pass the turn.
+                modalitaStudioToggle.isOn = false;
                 if (_onlinePlayer_ME == CurrentPlayer)
                     currentState = new GameStates.PallaInManoState(this);
                 else
@@ -1330,15 +1332,15 @@ public class PoolGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Locked during an online match. The CPU flag on yellow changes at once, without restarting
-    /// the game.
+    /// Locked at an online table, waiting or playing. The CPU flag on yellow changes at once,
+    /// without restarting the game.
     /// </summary>
     public void AbilitaModalitaPratica()
     {
         if (!triggerEvents)
             return;
 
-        if (onlineGameStarted())
+        if (_isOnlineGame)
             return;
 
         if (modalitaPraticaToggle.isOn)
@@ -1658,7 +1660,7 @@ public class PoolGameController : MonoBehaviour
             _modStudioSetting = 0;
         }
         saveSettings();
-        init(false);
+        init(_isOnlineGame);
     }
 
     /// <summary>

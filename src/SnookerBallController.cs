@@ -35,7 +35,7 @@ public class SnookerBallController : MonoBehaviour
 
     /// <summary>
     /// Latch: set once the pre-impact velocity is stored, cleared on separation from a cushion or
-    /// ball.
+    /// ball and between shots.
     /// </summary>
     private bool _velocityBeforeCollisionSet;
 
@@ -109,7 +109,7 @@ public class SnookerBallController : MonoBehaviour
             // The look-ahead ray is twice the velocity, the distance covered in two seconds: at 3
             // units/s it checks 6 units ahead. The first time something lies in that range, the
             // velocity is latched as the pre-impact value for OnCollisionExit. The latch reopens
-            // only after separating from a cushion or ball.
+            // after separating from a cushion or ball, and between shots.
             if (_velocityBeforeCollisionSet == false && Physics.Raycast(posPalla, velocitafinale, out _raycastHit, velocitafinale.magnitude))
             {
                 _velocityBeforeCollisionSet = true;
@@ -166,10 +166,13 @@ public class SnookerBallController : MonoBehaviour
         if (collision.gameObject.name == "spondacorta1" || collision.gameObject.name == "spondacorta2" || collision.gameObject.name == "spondalunga1" || collision.gameObject.name == "spondalunga2")
         {
             float spinPunto = 0f;
+            // Follow or draw belongs to the shooter's ball alone.
+            float spinPuntoY = 0f;
 
             if (_sonoPallaBianca && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerBianco || _sonoPallaGialla && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo)
             {
                 spinPunto = PoolGameController.GameInstance.spinX;
+                spinPuntoY = PoolGameController.GameInstance.spinY;
             }
             if (_sonoPallaBianca && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo || _sonoPallaGialla && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerBianco)
             {
@@ -178,7 +181,7 @@ public class SnookerBallController : MonoBehaviour
 
             if (_sonoPallaBianca || _sonoPallaGialla)
             {
-                // Counts cushion exits since Update last reset it while aiming. From the third one
+                // Counts cushion exits since Update last reset it between shots. From the third one
                 // on, no side spin is applied or transferred.
                 _nrDiRimbalzi++;
                 // Reopen the latch so the next approach records a fresh pre-impact velocity.
@@ -309,7 +312,7 @@ public class SnookerBallController : MonoBehaviour
                 // Follow or draw: spinY/2 of the pre-impact velocity is added. spinY 0.6 adds 0.3
                 // of the incoming velocity, and a negative value pulls against it. The magnitude
                 // of this result is the speed the rebound ends with.
-                velocita = riduzioneVelocita * velocita + _velocityBeforeCollision * PoolGameController.GameInstance.spinY / 2;
+                velocita = riduzioneVelocita * velocita + _velocityBeforeCollision * spinPuntoY / 2;
                 GetComponent<Rigidbody>().velocity = velocita;
                 Vector3 tmp = GetComponent<Rigidbody>().velocity;
 
@@ -347,8 +350,9 @@ public class SnookerBallController : MonoBehaviour
                 // only from riduzioneVelocita and the spinY blend.
                 tmp = tmp.normalized * velocita.magnitude;
                 GetComponent<Rigidbody>().velocity = tmp;
-                // Each cushion keeps a third of spinY: 0.6, then 0.2, then about 0.067.
-                PoolGameController.GameInstance.spinY = PoolGameController.GameInstance.spinY / 3;
+                // Each cushion of the shooter's ball keeps a third of spinY: 0.6, then 0.2, then about 0.067.
+                if (spinPuntoY != 0f)
+                    PoolGameController.GameInstance.spinY = spinPuntoY / 3;
             }
         }
         if (collision.gameObject == PoolGameController.GameInstance.PallaGialla || collision.gameObject == PoolGameController.GameInstance.PallaBianca || collision.gameObject == PoolGameController.GameInstance.Pallino)
@@ -1024,12 +1028,16 @@ public class SnookerBallController : MonoBehaviour
             return;
         
         
+        // Runs for both balls between shots, on every turn, so the cushion count starts at zero
+        // and the pre-impact latch is open for the next shot.
+        if (PoolGameController.GameInstance.isStriking == false)
+        {
+            _nrDiRimbalzi = 0;
+            _velocityBeforeCollisionSet = false;
+        }
+
         if (PoolGameController.GameInstance.CurrentPlayer.isCPU == false && PoolGameController.GameInstance.isStriking == false)
         {
-            // Runs for both balls before the ownership check, so the cushion count starts at zero
-            // for the next shot. CPU turns do not reset it here.
-            _nrDiRimbalzi = 0;
-
             if ((PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerBianco && _sonoPallaBianca) || (PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo && _sonoPallaGialla))
             {
                 {

@@ -1594,12 +1594,13 @@ namespace GameStates
 
         private void orientaStecca()
         {
-            //posizione e rotazione della stecca rispetto alla palla gialla
-            Vector3 cuePosition = pallaGialla.transform.position;
+            //posizione e rotazione della stecca rispetto alla palla di chi tira
+            GameObject palla = gameController.CurrentPlayer == gameController.PlayerGiallo ? pallaGialla : pallaBianca;
+            Vector3 cuePosition = palla.transform.position;
             // The pose is reset from scratch before rotating, so repeated calls do not add up
             // their turns. The cue goes 14 units back along −z from the ball, at height 2.3, with
             // a fixed base rotation.
-            cuePosition.z = -14 + pallaGialla.transform.position.z;
+            cuePosition.z = -14 + palla.transform.position.z;
             cuePosition.y = 2.3f;
             cue.transform.position = cuePosition;
             cue.transform.rotation = new Quaternion(0, -0.35f, -0.4f, 0);
@@ -1618,9 +1619,9 @@ namespace GameStates
             angleToRotate = PoolGameController.GetSignedAngle(
                 Quaternion.identity, q, Vector3.up);
 
-            //ruoto la stecca rispetto all'asse Y (verticale) di X gradi passando per la pallina gialla
+            //ruoto la stecca rispetto all'asse Y (verticale) di X gradi passando per la palla di chi tira
             cue.transform.RotateAround(
-                pallaGialla.transform.position, Vector3.up, angleToRotate);
+                palla.transform.position, Vector3.up, angleToRotate);
         }
 
         /// <summary>

@@ -107,6 +107,10 @@ public class OnlineTests : ScenaTest
         Attendi(() => GameObject.Find("siedi1_2") != null);
         Comando("click siedi1_2");
         Attendi(() => gc._isOnlineGame);
+        Comando("click btnMenu");
+        Comando("toggle modalitaStudioToggle");
+        Assert.IsType<ModalitaStudioState>(gc.currentState);
+        Assert.Same(gc.PlayerGiallo, gc._onlinePlayer_ME);
         Assert.True(gc._isOnlineWaitingPlayer);
         Assert.Equal("...in attesa...", gc.PlayerBianco.Name);
         Assert.Equal("Anna", gc.PlayerGiallo.Name);
@@ -119,6 +123,10 @@ public class OnlineTests : ScenaTest
         Assert.Equal("Bruno", OnlineGame.GameInstance._tavoloScelto.player1Name);
         Assert.Same(gc.PlayerBianco, gc.CurrentPlayer);
         Assert.IsType<WaitingForStrikeState>(gc.currentState);
+        Invia("TIRO", "-3", "0.25", "-6", "0", "0", "1", "30", "0", "0");
+        Attendi(() => gc.currentState is StrikingState);
+        FinoAFineTiro();
+        Assert.Same(gc.PlayerGiallo, gc.CurrentPlayer);
     }
 
     [Fact]
@@ -128,6 +136,7 @@ public class OnlineTests : ScenaTest
         Invia("TIRO", "-3", "0.25", "-6", "0", "0", "1", "30", "0.1", "0");
         Attendi(() => gc.currentState is StrikingState);
         Assert.Equal(new Vector3(-3f, 0.25f, -6f), gc.PallaBianca.transform.position);
+        Assert.Equal(new Vector3(-3f, 2.3f, -20f), gc.cue.transform.position);
         Assert.Equal(1f + (15f * 0.9f - 1f) * 0.3f, gc.PallaBianca.GetComponent<Rigidbody>().velocity.magnitude, 3);
         FinoAFineTiro();
         Assert.Equal(2, gc.PlayerGiallo.Points);

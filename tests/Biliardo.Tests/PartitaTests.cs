@@ -135,6 +135,56 @@ public class PartitaTests : ScenaTest
     }
 
     [Fact]
+    public void ABankShotEndsAlikeAfterAShotThatStoppedShortOfYellow()
+    {
+        // 1 vs 1: white stops short of yellow, yellow plays, then white's bank shot with follow
+        // must end where the same shot ends as the first of a game.
+        Comando("click btnMenu");
+        Comando("toggle modalitaPraticaToggle");
+        Comando("click btnChiudiMenu");
+        Tira(-3f, -6f, -3f, -2f, 4f, -8f, 0f, 1f, 6.4f);
+        Colpo(-3f, -6f, 3f, 6f, 4f, -8f, 0f, -1f, 5f);
+        gc.spinY = 0.6f;
+        Colpo(2f, 6f, -4f, -8f, 4f, -8f, -0.5f, 1f, 40f);
+        Vector3 bianca = gc.PallaBianca.transform.position;
+        gc = Avvia();
+        gc.spinY = 0.6f;
+        Tira(2f, 6f, -4f, -8f, 4f, -8f, -0.5f, 1f, 40f);
+        Assert.Equal(gc.PallaBianca.transform.position, bianca);
+    }
+
+    [Fact]
+    public void OnlyTheStrikersBallTakesTheFollowAtACushion()
+    {
+        // White's follow drops to a third on leaving yellow; yellow's cushion leaves it there.
+        Comando("click strikeButton");
+        gc.PallaBianca.transform.position = new Vector3(-3f, 0.25f, 2f);
+        gc.PallaGialla.transform.position = new Vector3(-3f, 0.25f, 5f);
+        gc.strikeDirection = Vector3.forward;
+        gc.spinY = 0.6f;
+        Comando("click strikeButton");
+        for (int i = 0; i < 500 && gc.PallaGialla.GetComponent<Rigidbody>().velocity.z >= 0f; i++)
+            PlayerLoop.Frame();
+        Assert.Equal(0.2f, gc.spinY, 4);
+    }
+
+    [Fact]
+    public void TheCpusShotTakesTheSpinAtItsFirstCushionAfterYellowBounced()
+    {
+        // White sends yellow off three cushions; the spin set while the CPU thinks is used at once.
+        Tira(3f, 6f, 4.5f, 9f, -4f, 5f, 1f, 2f, 100f);
+        Comando("click btnEffetto");
+        Comando("spin 700 960");
+        Comando("click btnChiudiEffetto");
+        float effetto = gc.spinX;
+        for (int i = 0; i < 50 && !gc.isStriking; i++)
+            PlayerLoop.Frame();
+        while (gc.isStriking && gc.spinX == effetto)
+            PlayerLoop.Frame();
+        Assert.True(gc.isStriking);
+    }
+
+    [Fact]
     public void GorizianaPutsUpNinePins()
     {
         Comando("click btnMenu");

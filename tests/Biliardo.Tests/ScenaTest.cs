@@ -53,6 +53,15 @@ public abstract class ScenaTest : IDisposable
     protected void Tira(float bx, float bz, float gx, float gz, float px, float pz, float dx, float dz, float forza = 60f)
     {
         Comando("click strikeButton");
+        Colpo(bx, bz, gx, gz, px, pz, dx, dz, forza);
+    }
+
+    /// <summary>
+    /// Lays out the balls, aims and strikes when the ball is already placed, then runs frames
+    /// until the shot has ended.
+    /// </summary>
+    protected void Colpo(float bx, float bz, float gx, float gz, float px, float pz, float dx, float dz, float forza)
+    {
         gc.PallaBianca.transform.position = new Vector3(bx, 0.25f, bz);
         gc.PallaGialla.transform.position = new Vector3(gx, 0.25f, gz);
         gc.Pallino.transform.position = new Vector3(px, 0.25f, pz);
