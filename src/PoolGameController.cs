@@ -295,7 +295,7 @@ public class PoolGameController : MonoBehaviour
 
             haiGuadagnato.normal.background = _texture;
 
-            GUI.Window(0, windowRect, (GUI.WindowFunction)DialogWindow, "Chiudi il gioco", haiGuadagnato);
+            GUI.Window(0, windowRect, DialogWindow, "Chiudi il gioco", haiGuadagnato);
             return;
         }
         
@@ -792,8 +792,7 @@ public class PoolGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Called when the ball-in-hand time runs out, and the opponent gets 2 points. `!(x &lt; y)`
-    /// below means the same as `x &gt;= y`.
+    /// Called when the ball-in-hand time runs out, and the opponent gets 2 points.
     /// </summary>
     public void tempoScadutoPallaInMano() { 
 
@@ -809,8 +808,8 @@ public class PoolGameController : MonoBehaviour
             PlayerBianco.Points += d;
         }
 
-        bool condition5Birilli = _tipoDiGioco == TipoDiGioco.CINQUE_BIRILLI && (PlayerBianco.Points >= punitVittoria5Birilli || !(PlayerGiallo.Points < punitVittoria5Birilli));
-        bool conditionGoriziana = _tipoDiGioco == TipoDiGioco.GORIZIANA && (PlayerBianco.Points >= punitVittoriaGoriziana || !(PlayerGiallo.Points < punitVittoriaGoriziana));
+        bool condition5Birilli = _tipoDiGioco == TipoDiGioco.CINQUE_BIRILLI && (PlayerBianco.Points >= punitVittoria5Birilli || PlayerGiallo.Points >= punitVittoria5Birilli);
+        bool conditionGoriziana = _tipoDiGioco == TipoDiGioco.GORIZIANA && (PlayerBianco.Points >= punitVittoriaGoriziana || PlayerGiallo.Points >= punitVittoriaGoriziana);
         if (condition5Birilli || conditionGoriziana) {
             gameOver = true;
             EndMatch();
@@ -1672,7 +1671,7 @@ public class PoolGameController : MonoBehaviour
         spinX = 0f;
         spinYavversaria = 0f;
         spinXavversaria = 0f;
-        aimingCursor.transform.position = new Vector3(75f, (float)(Screen.height - 75), 0f);
+        aimingCursor.transform.position = new Vector3(75f, Screen.height - 75, 0f);
         aimingCursorBig.transform.localPosition = Vector3.zero;
     }
 

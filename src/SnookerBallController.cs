@@ -103,7 +103,7 @@ public class SnookerBallController : MonoBehaviour
         if (_sonoPallaBianca || _sonoPallaGialla)
         {
             Vector3 posPalla = transform.position;
-            Vector3 velocitafinale = GetComponent<Rigidbody>().velocity * (2);
+            Vector3 velocitafinale = GetComponent<Rigidbody>().velocity * 2;
             RaycastHit _raycastHit;
 
             // The look-ahead ray is twice the velocity, the distance covered in two seconds: at 3
@@ -326,11 +326,11 @@ public class SnookerBallController : MonoBehaviour
                     {
                         // Stored spin becomes spinX·(1 − conservFactor). When both axis blocks run
                         // the reduction is applied twice, leaving spinX·(1 − conservFactor)².
-                        PoolGameController.GameInstance.spinX -= ((PoolGameController.GameInstance.spinX) * conservFactor / (1f));
+                        PoolGameController.GameInstance.spinX -= PoolGameController.GameInstance.spinX * conservFactor;
                     }
                     if (_sonoPallaBianca && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo || _sonoPallaGialla && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerBianco)
                     {
-                        PoolGameController.GameInstance.spinXavversaria -= ((PoolGameController.GameInstance.spinXavversaria * (conservFactor / (1f))) / (1f));
+                        PoolGameController.GameInstance.spinXavversaria -= PoolGameController.GameInstance.spinXavversaria * conservFactor;
                     }
 
                 }
@@ -339,11 +339,11 @@ public class SnookerBallController : MonoBehaviour
                     tmp.z = tmp.z - Mathf.Sign(tmp.x) * ((2 * velocita.magnitude + Mathf.Abs(tmp.z)) / (1 + Mathf.Abs(tmp.z))) * spinPunto;
                     if (_sonoPallaBianca && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerBianco || _sonoPallaGialla && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo)
                     {
-                        PoolGameController.GameInstance.spinX -= ((PoolGameController.GameInstance.spinX) * conservFactor / (1f));
+                        PoolGameController.GameInstance.spinX -= PoolGameController.GameInstance.spinX * conservFactor;
                     }
                     if (_sonoPallaBianca && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo || _sonoPallaGialla && PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerBianco)
                     {
-                        PoolGameController.GameInstance.spinXavversaria -= ((PoolGameController.GameInstance.spinXavversaria * (conservFactor / (1f))) / (1f));
+                        PoolGameController.GameInstance.spinXavversaria -= PoolGameController.GameInstance.spinXavversaria * conservFactor;
                     }
                 }
                 // Spin only turns the vector. The length is restored to |velocita|, so speed comes
