@@ -517,11 +517,9 @@ public class PoolGameController : MonoBehaviour
 
         Vector3 newPosCamera;
         Vector3 newPosCue;
-        Vector3 tmpPosCue = new Vector3(0, 0.25f, 5);
-        Pallino.transform.position = tmpPosCue;
+        Pallino.transform.position = new Vector3(0, 0.25f, 5);
 
-        Quaternion quaternionaCamera = new Quaternion(0.1f, 0, 0, 0.5f);
-        mainCamera.transform.rotation = quaternionaCamera;
+        mainCamera.transform.rotation = new Quaternion(0.1f, 0, 0, 0.5f);
         if (CurrentPlayer == PlayerGiallo)
         {
             Vector3 srcPosPlayer = new Vector3(-2.5f, 0.25f, -2.5f);
@@ -797,15 +795,13 @@ public class PoolGameController : MonoBehaviour
     public void tempoScadutoPallaInMano() { 
 
 
-        int d = 2;
-        
         if (CurrentPlayer == PlayerBianco)
         {
-            PlayerGiallo.Points += d;
+            PlayerGiallo.Points += 2;
         }
         if (CurrentPlayer == PlayerGiallo)
         {
-            PlayerBianco.Points += d;
+            PlayerBianco.Points += 2;
         }
 
         bool condition5Birilli = _tipoDiGioco == TipoDiGioco.CINQUE_BIRILLI && (PlayerBianco.Points >= punitVittoria5Birilli || PlayerGiallo.Points >= punitVittoria5Birilli);

@@ -68,7 +68,6 @@ public class SnookerBallController : MonoBehaviour
         if (!_sonoPallaBianca && !_sonoPallaGialla && !_sonoPallino) return;
 
         Rigidbody r = GetComponent<Rigidbody>();
-        float Ek = Mathf.Pow(r.velocity.magnitude, 2) * 0.5f;
         // Speeds under 0.08 are cut to zero so balls settle instead of creeping. This and the
         // bounce damping run every physics step, striking or not.
         if (r.velocity.magnitude < 0.08)
@@ -364,7 +363,6 @@ public class SnookerBallController : MonoBehaviour
                 _velocityBeforeCollisionSet = false;
                 Vector3 velocitafinale = GetComponent<Rigidbody>().velocity;
                 velocitafinale = velocitafinale + _velocityBeforeCollision * PoolGameController.GameInstance.spinY / 2;
-                GetComponent<Rigidbody>().velocity = velocitafinale;
                 GetComponent<Rigidbody>().velocity = velocitafinale;
                 PoolGameController.GameInstance.spinY = PoolGameController.GameInstance.spinY / 3;
             }

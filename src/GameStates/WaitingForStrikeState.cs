@@ -325,20 +325,14 @@ namespace GameStates
         private bool tiro(float resolution, bool provaPunti, TipoDiTiro tipoDiTiro)
         {
             string targetCollider = string.Empty;
-            GameObject playerPlayingBall = PoolGameController.GameInstance.PallaBianca;
-            GameObject playerTargetBall = PoolGameController.GameInstance.PallaGialla;
 
             //determino direzione e origine del raggio a partire dalla palla del giocatore corrente
             if (PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerBianco)
             {
-                playerPlayingBall = PoolGameController.GameInstance.PallaBianca;
-                playerTargetBall = PoolGameController.GameInstance.PallaGialla;
                 targetCollider = "PallaGialla";
             }
             else if (PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo)
             {
-                playerPlayingBall = PoolGameController.GameInstance.PallaGialla;
-                playerTargetBall = PoolGameController.GameInstance.PallaBianca;
                 targetCollider = "PallaBianca";
             }
 
@@ -1749,9 +1743,6 @@ namespace GameStates
                     }
 
                     //BirilloBianco3
-                    float diff = (PoolGameController.GameInstance.BirilloBianco3.transform.position -
-                        new Vector3(0.5f, 0, 0)).magnitude;
-                    
                     if (_ultimoRound && (PoolGameController.GameInstance.BirilloBianco3.transform.position -
                         new Vector3(0.5f, 0, 0)).magnitude > 0.01f)
                     {
@@ -2310,20 +2301,14 @@ namespace GameStates
             // Same twelve sweeps, pin targets and order as tiro, keyed by TipoDiTiroGoriziana. The
             // two searches differ only in that enum, so a change to one has to be made in both.
             string targetCollider = string.Empty;
-            GameObject playerPlayingBall = PoolGameController.GameInstance.PallaBianca;
-            GameObject playerTargetBall = PoolGameController.GameInstance.PallaGialla;
 
             //determino direzione e origine del raggio a partire dalla palla del giocatore corrente
             if (PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerBianco)
             {
-                playerPlayingBall = PoolGameController.GameInstance.PallaBianca;
-                playerTargetBall = PoolGameController.GameInstance.PallaGialla;
                 targetCollider = "PallaGialla";
             }
             else if (PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo)
             {
-                playerPlayingBall = PoolGameController.GameInstance.PallaGialla;
-                playerTargetBall = PoolGameController.GameInstance.PallaBianca;
                 targetCollider = "PallaBianca";
             }
 
