@@ -165,24 +165,24 @@ public class PoolGameController : MonoBehaviour
     /// </summary>
     private void DialogWindow(int windowID)
     {
-        GUIStyle haiGuadagnato = new GUIStyle(GUI.skin.box);
-        haiGuadagnato.normal.textColor = Color.white;
-        haiGuadagnato.fontSize = 40;
+        GUIStyle stile = new GUIStyle(GUI.skin.box);
+        stile.normal.textColor = Color.white;
+        stile.fontSize = 40;
 
         // Layout in 40 px rows: the label at y 80, Yes at 200 and No at 320, each button 80 px
         // high.
         float startY = 40.0f;
         if (!_isOnlineGame)
         {
-            GUI.Label(new Rect(5, startY * 2, windowRect.width, 50), "Sicuro di voler uscire?", haiGuadagnato);
+            GUI.Label(new Rect(5, startY * 2, windowRect.width, 50), "Sicuro di voler uscire?", stile);
         }
         else
         {
-            GUI.Label(new Rect(5, startY * 2, windowRect.width, 50), "Sicuro di voler abbandonare?", haiGuadagnato);
+            GUI.Label(new Rect(5, startY * 2, windowRect.width, 50), "Sicuro di voler abbandonare?", stile);
         }
-        haiGuadagnato.fontSize = 50;
+        stile.fontSize = 50;
 
-        if (GUI.Button(new Rect(5, startY * 5, windowRect.width - 10, startY + startY), "Si", haiGuadagnato))
+        if (GUI.Button(new Rect(5, startY * 5, windowRect.width - 10, startY + startY), "Si", stile))
         {
             if (_isOnlineGame)
             {
@@ -207,7 +207,7 @@ public class PoolGameController : MonoBehaviour
                 showMessageBox = false;
             }
         }
-        if (GUI.Button(new Rect(5, startY * 8, windowRect.width - 10, startY + startY), "No", haiGuadagnato))
+        if (GUI.Button(new Rect(5, startY * 8, windowRect.width - 10, startY + startY), "No", stile))
         {
             showMessageBox = false;
         }
@@ -289,13 +289,13 @@ public class PoolGameController : MonoBehaviour
     {
         if (showMessageBox)
         {
-            GUIStyle haiGuadagnato = new GUIStyle(GUI.skin.box);
-            haiGuadagnato.normal.textColor = Color.white;
-            haiGuadagnato.fontSize = 30;
+            GUIStyle stile = new GUIStyle(GUI.skin.box);
+            stile.normal.textColor = Color.white;
+            stile.fontSize = 30;
 
-            haiGuadagnato.normal.background = _texture;
+            stile.normal.background = _texture;
 
-            GUI.Window(0, windowRect, DialogWindow, "Chiudi il gioco", haiGuadagnato);
+            GUI.Window(0, windowRect, DialogWindow, "Chiudi il gioco", stile);
             return;
         }
         
@@ -804,8 +804,8 @@ public class PoolGameController : MonoBehaviour
             PlayerBianco.Points += 2;
         }
 
-        bool condition5Birilli = _tipoDiGioco == TipoDiGioco.CINQUE_BIRILLI && (PlayerBianco.Points >= punitVittoria5Birilli || PlayerGiallo.Points >= punitVittoria5Birilli);
-        bool conditionGoriziana = _tipoDiGioco == TipoDiGioco.GORIZIANA && (PlayerBianco.Points >= punitVittoriaGoriziana || PlayerGiallo.Points >= punitVittoriaGoriziana);
+        bool condition5Birilli = _tipoDiGioco == TipoDiGioco.CINQUE_BIRILLI && (PlayerBianco.Points >= puntiVittoria5Birilli || PlayerGiallo.Points >= puntiVittoria5Birilli);
+        bool conditionGoriziana = _tipoDiGioco == TipoDiGioco.GORIZIANA && (PlayerBianco.Points >= puntiVittoriaGoriziana || PlayerGiallo.Points >= puntiVittoriaGoriziana);
         if (condition5Birilli || conditionGoriziana) {
             gameOver = true;
             EndMatch();
@@ -1166,8 +1166,8 @@ public class PoolGameController : MonoBehaviour
     /// <summary>
     /// Points needed to win: 61 in five-pin, 400 in Goriziana.
     /// </summary>
-    internal int punitVittoria5Birilli = 61;
-    internal int punitVittoriaGoriziana = 400;
+    internal int puntiVittoria5Birilli = 61;
+    internal int puntiVittoriaGoriziana = 400;
     /// <summary>
     /// Viewport rects in 0..1 screen fractions. The inset is a 20% square at the bottom right, and
     /// the main view covers the top 80% of the screen.

@@ -877,16 +877,14 @@ public class SnookerBallController : MonoBehaviour
                 _nextPlayerGhostBall2 = PoolGameController.GameInstance.GhostPallaBianca2;
             }
 
-            // Swapped on PlayerGiallo's turn, so _nomePallaGialla always names the other player's
-            // ball and _nomePallaBianca the shooter's own, whatever their colours.
-            string _nomePallaGialla = "PallaGialla";
-            string _nomePallaBianca = "PallaBianca";
+            string _nomePallaAvversaria = "PallaGialla";
+            string _nomePallaGiocatore = "PallaBianca";
 
 
             if (PoolGameController.GameInstance.CurrentPlayer == PoolGameController.GameInstance.PlayerGiallo)
             {
-                _nomePallaGialla = "PallaBianca";
-                _nomePallaBianca = "PallaGialla";
+                _nomePallaAvversaria = "PallaBianca";
+                _nomePallaGiocatore = "PallaGialla";
             }
 
 
@@ -925,7 +923,7 @@ public class SnookerBallController : MonoBehaviour
 		            // sphere meets is that ball, aim lines are enabled and no online game runs. It
 		            // starts at that ball's centre and goes along −normal, the line from the
 		            // contact point through its centre, flattened to the table.
-		            if (_raycastHit.collider.name == _nomePallaGialla && PoolGameController.GameInstance._abilitaLineaDiMira && PoolGameController.GameInstance.onlineGameStarted()==false)
+		            if (_raycastHit.collider.name == _nomePallaAvversaria && PoolGameController.GameInstance._abilitaLineaDiMira && PoolGameController.GameInstance.onlineGameStarted()==false)
 		            {
 		                palla.SetVertexCount(1);
 		                palla.SetPosition(0, _raycastHit.collider.transform.position);
@@ -946,7 +944,7 @@ public class SnookerBallController : MonoBehaviour
                 // The aim path stops at the first object that is the other ball, Pallino, the red
                 // pin or birilloBianco1–4, and the second ghost is hidden. Anything else is
                 // reflected off.
-                if (_raycastHit.collider.name == _nomePallaGialla || _raycastHit.collider.name == "Pallino" || _raycastHit.collider.name == "birilloRosso" || _raycastHit.collider.name == "birilloBianco1" || _raycastHit.collider.name == "birilloBianco2" || _raycastHit.collider.name == "birilloBianco3" || _raycastHit.collider.name == "birilloBianco4")
+                if (_raycastHit.collider.name == _nomePallaAvversaria || _raycastHit.collider.name == "Pallino" || _raycastHit.collider.name == "birilloRosso" || _raycastHit.collider.name == "birilloBianco1" || _raycastHit.collider.name == "birilloBianco2" || _raycastHit.collider.name == "birilloBianco3" || _raycastHit.collider.name == "birilloBianco4")
                 {
                     _currentGhostBall2.SetActive(false);
                     return false;
@@ -965,7 +963,7 @@ public class SnookerBallController : MonoBehaviour
                 {
                     // The second ghost is hidden when this cast meets the shooter's own ball; the
                     // line still continues.
-                    if (_raycastHit.collider.name != _nomePallaBianca)
+                    if (_raycastHit.collider.name != _nomePallaGiocatore)
                     {
                         _currentGhostBall2.SetActive(true);
                         _currentGhostBall2.transform.position = _currentGhostBall.transform.position;
@@ -987,7 +985,7 @@ public class SnookerBallController : MonoBehaviour
                     line.SetPosition(_count, lineEnd);
 
 
-                    if (_raycastHit.collider.name == _nomePallaGialla || _raycastHit.collider.name == "Pallino" || _raycastHit.collider.name == "birilloRosso" || _raycastHit.collider.name == "birilloBianco1" || _raycastHit.collider.name == "birilloBianco2" || _raycastHit.collider.name == "birilloBianco3" || _raycastHit.collider.name == "birilloBianco4")
+                    if (_raycastHit.collider.name == _nomePallaAvversaria || _raycastHit.collider.name == "Pallino" || _raycastHit.collider.name == "birilloRosso" || _raycastHit.collider.name == "birilloBianco1" || _raycastHit.collider.name == "birilloBianco2" || _raycastHit.collider.name == "birilloBianco3" || _raycastHit.collider.name == "birilloBianco4")
                     {
                         return false;
                     }

@@ -64,7 +64,7 @@ namespace GameStates
             {
                 calcolaPunteggio();
                 int puntiVittoria = gameController._tipoDiGioco == PoolGameController.TipoDiGioco.CINQUE_BIRILLI ?
-                    gameController.punitVittoria5Birilli : gameController.punitVittoriaGoriziana;
+                    gameController.puntiVittoria5Birilli : gameController.puntiVittoriaGoriziana;
                 if (gameController.PlayerBianco.Points >= puntiVittoria || gameController.PlayerGiallo.Points >= puntiVittoria)
                 {
                     gameController.EndMatch();
