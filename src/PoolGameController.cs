@@ -533,7 +533,7 @@ public class PoolGameController : MonoBehaviour
 
 
             newPosCue = PallaGialla.transform.position;
-            newPosCue.z = (-14f) + (this.PallaGialla.transform.position.z);
+            newPosCue.z = (-MIN_DISTANCE) + (this.PallaGialla.transform.position.z);
             newPosCue.y = 2.3f;
             this.cue.transform.rotation = new Quaternion(0, -0.35f, -0.4f, 0);
             float angle = 0f;
@@ -571,7 +571,7 @@ public class PoolGameController : MonoBehaviour
 
 
             newPosCue = PallaBianca.transform.position;
-            newPosCue.z = (-14f) + (this.PallaBianca.transform.position.z);
+            newPosCue.z = (-MIN_DISTANCE) + (this.PallaBianca.transform.position.z);
             newPosCue.y = 2.3f;
             this.cue.transform.rotation = new Quaternion(0, -0.35f, -0.4f, 0);
 
@@ -1264,13 +1264,13 @@ public class PoolGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the unsigned angle in degrees; 57.29578 is degrees per radian. The clamp keeps float
+    /// Returns the unsigned angle in degrees. The clamp keeps float
     /// rounding in the dot product from pushing Acos outside -1..1, which would give NaN. A zero
     /// vector normalizes to zero, so the result is then 90.
     /// </summary>
     public static float Angle(Vector3 from, Vector3 to)
     {
-        return Mathf.Acos(Mathf.Clamp(Vector3.Dot(from.normalized, to.normalized), -1f, 1f)) * 57.29578f;
+        return Mathf.Acos(Mathf.Clamp(Vector3.Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
     }
 
     // Update is called once per frame

@@ -1594,7 +1594,7 @@ namespace GameStates
             // The pose is reset from scratch before rotating, so repeated calls do not add up
             // their turns. The cue goes 14 units back along −z from the ball, at height 2.3, with
             // a fixed base rotation.
-            cuePosition.z = -14 + palla.transform.position.z;
+            cuePosition.z = -PoolGameController.MIN_DISTANCE + palla.transform.position.z;
             cuePosition.y = 2.3f;
             cue.transform.position = cuePosition;
             cue.transform.rotation = new Quaternion(0, -0.35f, -0.4f, 0);
