@@ -73,8 +73,9 @@ public class ServerDiGioco
             {
                 tcp = _ascolto.AcceptTcpClient();
             }
-            catch (SocketException)
+            catch (Exception e) when (e is SocketException || e is InvalidOperationException)
             {
+                // Stopped, also before this thread first got to accept.
                 return;
             }
             new Thread(() => Servi(tcp)) { IsBackground = true }.Start();
