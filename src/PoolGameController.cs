@@ -817,11 +817,12 @@ public class PoolGameController : MonoBehaviour
             EndMatch();
             return;
         }
-        // Both clients put the timed-out player's ball on its spot. A new ball-in-hand state is
-        // created only when this client is the one to move.
-        acchitoAvversaria();
+        // Both clients put the timed-out player's ball on its spot: the ball-in-hand state does it
+        // on the client to move, which is the only one that creates that state.
         if (CurrentPlayer == _onlinePlayer_ME)
             currentState = new GameStates.PallaInManoState(this);
+        else
+            acchitoAvversaria();
 
         // Per-shot flags are reset as in init, so the next shot is scored from scratch.
         puntiValidi = false;
