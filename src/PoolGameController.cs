@@ -1265,9 +1265,9 @@ public class PoolGameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the unsigned angle in degrees. The clamp keeps float
-    /// rounding in the dot product from pushing Acos outside -1..1, which would give NaN. A zero
-    /// vector normalizes to zero, so the result is then 90.
+    /// Returns the unsigned angle in degrees. The clamp keeps float rounding in the dot product
+    /// from pushing Acos outside -1..1, which would give NaN. A zero vector normalizes to zero, so
+    /// the result is then 90.
     /// </summary>
     public static float Angle(Vector3 from, Vector3 to)
     {
